@@ -60,6 +60,7 @@ namespace MIRIVO.Bg.BackgroundSys
                 }
                 else
                 {
+                    App.Current.Shutdown();
                     return;
                 }
 
@@ -229,12 +230,19 @@ namespace MIRIVO.Bg.BackgroundSys
                 }
                 foreach (var item in assemblyPathTable)
                 {
-                    var type = Assembly.LoadFrom(item.Value).GetType($"{item.Key}.Entry");
-                    SysLoggingHelper.Log($"{item.Key} loaded");
-                    var mirivoSysProject = Activator.CreateInstance(type) as IBackgroundProject;
-                    if (mirivoSysProject.Initial())
+                    try
                     {
-                        _assemblyTable.Add(item.Key, mirivoSysProject);
+                        var type = Assembly.LoadFrom(item.Value).GetType($"{item.Key}.Entry");
+                        SysLoggingHelper.Log($"{item.Key} loaded");
+                        var mirivoSysProject = Activator.CreateInstance(type) as IBackgroundProject;
+                        if (mirivoSysProject.Initial())
+                        {
+                            _assemblyTable.Add(item.Key, mirivoSysProject);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        SysLoggingHelper.Log($"MIRIVO.Bg.BackgroundSys.LoadDlls() {item.Key} Error: {ex}");
                     }
                 }
             }

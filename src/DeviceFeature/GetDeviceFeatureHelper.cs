@@ -215,15 +215,18 @@ namespace MIRIVO.Bg.BackgroundSys.DeviceFeature
                 }
                 try
                 {
-                    ManagementObjectSearcher baseboard = new ManagementObjectSearcher("SELECT * FROM Win32_BaseBoard");
-                    foreach (ManagementObject item in baseboard.Get())
+                    using (ManagementObjectSearcher baseboard = new ManagementObjectSearcher("SELECT * FROM Win32_BaseBoard"))
+                    using (ManagementObjectCollection boards = baseboard.Get())
                     {
-                        string result = (string)item.Properties["Product"].Value;
-                        if (!String.IsNullOrEmpty(result))
+                        foreach (ManagementObject item in boards)
                         {
-                            _ssid = result;
-                            SysLoggingHelper.Log("SSID: " + _ssid);
-                            return _ssid;
+                            string result = (string)item.Properties["Product"].Value;
+                            if (!String.IsNullOrEmpty(result))
+                            {
+                                _ssid = result;
+                                SysLoggingHelper.Log("SSID: " + _ssid);
+                                return _ssid;
+                            }
                         }
                     }
                     _ssid = "";
@@ -256,18 +259,23 @@ namespace MIRIVO.Bg.BackgroundSys.DeviceFeature
                     ManagementScope ms = new ManagementScope(@"\\.\ROOT\hp\instrumentedBIOS");
                     ms.Connect();
                     ObjectQuery q = new ObjectQuery("SELECT Name, Value FROM HP_BIOSSetting");
-                    ManagementObjectSearcher s = new ManagementObjectSearcher(ms, q);
-                    ManagementObjectCollection items = s.Get();
-                    string result = string.Empty;
-                    foreach (var item in items.OfType<ManagementObject>())
+                    using (ManagementObjectSearcher s = new ManagementObjectSearcher(ms, q))
+                    using (ManagementObjectCollection items = s.Get())
                     {
-                        if (item.Properties["Name"].Value.ToString().Equals("HW Platform Cycle", StringComparison.OrdinalIgnoreCase))
+                        string result = string.Empty;
+                        foreach (var item in items.OfType<ManagementObject>())
                         {
-                            result = item.Properties["Value"].Value.ToString();
-                            break;
+                            using (item)
+                            {
+                                if (item.Properties["Name"].Value.ToString().Equals("HW Platform Cycle", StringComparison.OrdinalIgnoreCase))
+                                {
+                                    result = item.Properties["Value"].Value.ToString();
+                                    break;
+                                }
+                            }
                         }
+                        return result;
                     }
-                    return result;
                 }
                 catch (Exception ex)
                 {
